@@ -523,7 +523,7 @@ namespace BDGame {
         }
 
         public static void DoNewGame() {
-            LoadLevel(Level.Load("maps\\Boulderdash.0.bdm"));
+            LoadLevel(Level.Load("maps" + Path.DirectorySeparatorChar + "Boulderdash.0.bdm"));
         }
 
         public static void DoRandomLevel() {

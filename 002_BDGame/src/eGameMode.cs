@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 
 using BDGame.World;
-using BDGame.World.UI;
 using BDGame.Helpers;
 using BDCore;
 using BDCore.Helpers;
@@ -9,11 +8,11 @@ using BDCore.Helpers;
 namespace BDGame
 {
     /// <summary>
-    /// Editor mode is set by the editor window while it is open, and Game mode is restored when it
+    /// Editor mode is set by the editor window while it is open, and Play mode is restored when it
     /// closes.
     /// </summary>
     enum eGameMode
     {
-        Game, Editor
+        Play, Editor
     }
 }

@@ -10,7 +10,7 @@ namespace BDCore.Helpers
 		/// <summary>
 		/// Ensures a value is within a certain max/min range.
 		/// </summary>
-		public static int Bound (int val, int min, int max)
+		public static int Bound (this int val, int min, int max)
 		{
 			// If min exceeds max, max wins.
 			return Math.Min (Math.Max (val, min), max);
@@ -19,7 +19,7 @@ namespace BDCore.Helpers
 		/// <summary>
 		/// Ensures a value is within a certain max/min range.
 		/// </summary>
-		public static float Bound (float val, float min, float max)
+		public static float Bound (this float val, float min, float max)
 		{
 			return Math.Min (Math.Max (val, min), max);
 		}

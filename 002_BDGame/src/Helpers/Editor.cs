@@ -328,10 +328,10 @@ namespace BDGame.Helpers
             Core.GameControl.MouseDown -= GameMouseDown;
             Core.GameControl.MouseMove -= GameMouseMove;
             Core.GameControl.MouseUp -= GameMouseUp;
-            Game.Mode = eGameMode.Game;
+            Game.Mode = eGameMode.Play;
             Game.Paused = true;
 
-            // The world is prepared again for play only after the mode is back to Game and the
+            // The world is prepared again for play only after the mode is back to Play and the
             // game is paused.
             Game.World.Prepare();
         }

@@ -69,8 +69,8 @@ namespace BDGame.World
         {
             if (Sprite != null)
             {
-                int x = offset.X + TileX * Consts.TILE_WIDTH;
-                int y = offset.Y + TileY * Consts.TILE_HEIGHT;
+                int x = offset.X + TileX * Tile.TILE_WIDTH;
+                int y = offset.Y + TileY * Tile.TILE_HEIGHT;
 
                 Sprite.Render(t, elapsed, new Point(x, y));
             }

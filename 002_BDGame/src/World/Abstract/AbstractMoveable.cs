@@ -11,14 +11,14 @@ namespace BDGame.World.Abstract
         /// <summary>
         /// Eight tiles per second. For example, a 16 ms tick advances 0.128 of a tile.
         /// </summary>
-        public const float X_UNITS_PER_SECOND = Consts.TILE_WIDTH * 8;
-        public const float Y_UNITS_PER_SECOND = Consts.TILE_HEIGHT * 8;
+        public const float X_UNITS_PER_SECOND = Tile.TILE_WIDTH * 8;
+        public const float Y_UNITS_PER_SECOND = Tile.TILE_HEIGHT * 8;
 
         protected AbstractMoveable(int x, int y)
             : base(x, y)
         {
-            RealX = x * Consts.TILE_WIDTH;
-            RealY = y * Consts.TILE_HEIGHT;
+            RealX = x * Tile.TILE_WIDTH;
+            RealY = y * Tile.TILE_HEIGHT;
         }
 
         public float RealX { get; protected set; }
@@ -72,8 +72,8 @@ namespace BDGame.World.Abstract
         {
             Velocity = d;
 
-            RemainingMovementX = Consts.TILE_WIDTH;
-            RemainingMovementY = Consts.TILE_HEIGHT;
+            RemainingMovementX = Tile.TILE_WIDTH;
+            RemainingMovementY = Tile.TILE_HEIGHT;
 
             MoveTile(d);   
         }
