@@ -283,6 +283,7 @@ namespace BDGame {
 
                 if(openDialog.ShowDialog() == DialogResult.OK)
                     LoadLevel(Level.Load(openDialog.FileName));
+                Core.GameControl.Focus();
             }
         }
 
@@ -300,6 +301,7 @@ namespace BDGame {
 
                 if(saveDialog.ShowDialog() == DialogResult.OK)
                     World.Save(saveDialog.FileName);
+                Core.GameControl.Focus();
             }
         }
 

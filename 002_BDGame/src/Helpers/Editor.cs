@@ -524,6 +524,7 @@ namespace BDGame.Helpers
         private void bNew_Click(object sender, EventArgs e)
         {
             new NewMap().ShowDialog(this);
+            Core.GameControl.Focus();
         }
 
         private void bLoad_Click(object sender, EventArgs e)
