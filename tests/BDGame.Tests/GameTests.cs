@@ -134,7 +134,9 @@ namespace BDGame.Tests {
             Assert.Equal(6, Game.World.Width);
             Assert.Equal(16, Enumerable.Range(0, 24).Count(i => Game.World[i % 6, i / 6] is Wall));
             Assert.Null(Game.World[1, 1]);
+            Until(() => !Application.OpenForms.OfType<NewMap>().Any());
             Press(Keys.Escape);
+            Until(() => Game.Mode == eGameMode.Play);
             Stop(t);
 
             void NewMap(string name, string w, string h) {
