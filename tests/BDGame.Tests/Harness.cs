@@ -25,11 +25,10 @@ namespace BDGame.Tests {
             Directory.CreateDirectory(Temp);
         }
 
-        /// <summary>Loads the data sheets that are not loaded yet, as Game.Init loads them.</summary>
+        /// <summary>Loads the data sheets through Game.Init's own LoadData, unless they are loaded.</summary>
         internal static void Sheets() {
-            foreach(var f in Directory.GetFiles("data", "*.png"))
-                if(!Tileset.Tilesets.ContainsKey(Path.GetFileNameWithoutExtension(f)))
-                    Tileset.LoadTileset(f);
+            if(Tileset.Tilesets.Count == 0)
+                typeof(Game).GetMethod("LoadData", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
         }
 
         /// <summary>A level of the given objects.</summary>
