@@ -49,7 +49,8 @@ namespace BDGame {
         internal static Level World {
             get { return m_World; }
             private set {
-                lock(m_World ?? new object()) {
+                lock(m_World ?? new object())
+                lock(value) {
                     if(m_World != null)
                         m_World.Unload();
 
@@ -160,7 +161,8 @@ namespace BDGame {
                 return;
 
             if(World != null)
-                World.Unload();
+                lock(m_World)
+                    World.Unload();
 
             Log.Line("- Game Deinit()");
             Log.Line("  Unhooking Keyboard");
@@ -235,7 +237,11 @@ namespace BDGame {
             if(String.IsNullOrEmpty(World.FileName))
                 return;
 
-            World = Level.Load(World.FileName);
+            Level l = Level.Load(World.FileName);
+            if(l == null)
+                return;
+
+            World = l;
             Dynamite.DynamiteRemaining = 0;
         }
 
@@ -431,7 +437,8 @@ namespace BDGame {
                 float x = Graphic.Width / 2f - size.Width / 2;
                 float y = Graphic.Height / 2f - size.Height / 2;
 
-                g.FillRectangle(new SolidBrush(Color.FromArgb(196, color)), x - 2, y - 2, size.Width + 2, size.Height + 2);
+                using(var brush = new SolidBrush(Color.FromArgb(196, color)))
+                    g.FillRectangle(brush, x - 2, y - 2, size.Width + 2, size.Height + 2);
                 g.DrawRectangle(Pens.Orange, x - 1, y - 1, size.Width + 1, size.Height + 1);
                 g.DrawString(txtc, Fonts.Comic25, Brushes.Orange, x, y);
             }

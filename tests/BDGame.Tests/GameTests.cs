@@ -39,7 +39,7 @@ namespace BDGame.Tests {
         }
 
         [Fact]
-        public void DeleteBringsARandomLevelBackFromItsSeed() {
+        public void DeleteBringsARandomLevelBackFromItsSeedAndKeepsOneWhoseMapIsGone() {
             var t = Start("random");
             Press(Keys.Return);
             Level before = Game.World;
@@ -47,6 +47,13 @@ namespace BDGame.Tests {
             Assert.NotSame(before, Game.World);
             Assert.Equal(before.FileName, Game.World.FileName);
             Assert.Equal(Layout(Level.Load(before.FileName)), Layout(Game.World));
+
+            string path = Map("gone.bdm", 4, 3);
+            OnUi(() => Game.DoLoadLevel(path));
+            File.Delete(path);
+            before = Game.World;
+            Press(Keys.Delete);
+            Assert.Same(before, Game.World);
             Stop(t);
         }
 

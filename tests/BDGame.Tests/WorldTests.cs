@@ -1,6 +1,9 @@
+using System.Collections;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using BDGame.Helpers;
 using BDGame.World;
@@ -183,7 +186,7 @@ namespace BDGame.Tests {
         }
 
         [Fact]
-        public void ASavedMapLoadsWithTheSameObjectsAndAMissingOneLoadsNothing() {
+        public void ASavedMapLoadsWithTheSameObjectsAndAMissingOrForeignOneLoadsNothing() {
             Level l = Play(6, 3, new Sand(1, 1), new Stone(2, 2), new Wall(0, 0), new Diamond(3, 2), new Player(4, 1),
                     new Dynamite(5, 2), new GoRightEnemy(5, 0));
             string layout = Layout(l);
@@ -197,6 +200,12 @@ namespace BDGame.Tests {
             Assert.Null(Level.Load(Path.Combine(Temp, "missing.bdm")));
             Game.DoLoadLevel(Path.Combine(Temp, "missing.bdm"));
             Assert.Equal(path, Game.World.FileName);
+
+            // A file that holds no level is refused before any of its objects is made.
+            string other = Path.Combine(Temp, "other.bdm");
+            using(var fs = File.Create(other))
+                new BinaryFormatter().Serialize(fs, new ArrayList {"x"});
+            Assert.Throws<SerializationException>(() => Level.Load(other));
         }
 
         [Fact]

@@ -177,12 +177,12 @@ namespace BDGame.Helpers
             int w, h;
             try
             {
-                // Non-numeric text throws FormatException and is reported below; nothing is
-                // created then.
+                // Non-numeric text throws FormatException, a number too large for an int
+                // OverflowException; both are reported below and nothing is created then.
                 w = int.Parse(bWidth.Text);
                 h = int.Parse(bHeight.Text);
             }
-            catch (FormatException)
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
             {
                 MessageBox.Show("Please specify integrals!", "Error");
                 return;

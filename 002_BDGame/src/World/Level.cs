@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using BDCore;
 using BDCore.Helpers;
@@ -247,7 +248,7 @@ namespace BDGame.World {
         /// <param name="file"></param>
         public void Save(String file) {
             Unload();
-            using(var fs = new FileStream(file, FileMode.OpenOrCreate, FileAccess.Write)) {
+            using(var fs = new FileStream(file, FileMode.Create, FileAccess.Write)) {
                 FileName = file;
                 var bf = new BinaryFormatter();
                 bf.Serialize(fs, this);
@@ -264,14 +265,15 @@ namespace BDGame.World {
             if(file == "random")
                 return GenerateRandomLevel();
 
-            if(file.StartsWith("rnd"))
-                return GenerateRandomLevel(Int32.Parse(file.Substring(3)));
+            int seed;
+            if(file.StartsWith("rnd") && Int32.TryParse(file.Substring(3), out seed))
+                return GenerateRandomLevel(seed);
 
             if(!File.Exists(file))
                 return null;
 
             using(var fs = new FileStream(file, FileMode.Open, FileAccess.Read)) {
-                var bf = new BinaryFormatter();
+                var bf = new BinaryFormatter {Binder = new LevelBinder()};
                 var lvl = (Level)bf.Deserialize(fs);
 
                 lvl.FileName = file;
@@ -352,6 +354,18 @@ namespace BDGame.World {
             lvl.AddEditor(new Player(spotX, spotY));
 
             return lvl;
+        }
+
+        /// <summary>
+        ///     Lets a level file name only the game's own types and the points they hold.
+        /// </summary>
+        private sealed class LevelBinder : SerializationBinder {
+            public override Type BindToType(String assemblyName, String typeName) {
+                Type t = typeName == typeof(Point).FullName ? typeof(Point) : typeof(Level).Assembly.GetType(typeName);
+                if(t == null)
+                    throw new SerializationException("A level file may not hold the type '" + typeName + "'.");
+                return t;
+            }
         }
     }
 }
