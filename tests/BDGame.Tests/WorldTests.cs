@@ -143,7 +143,7 @@ namespace BDGame.Tests {
             var objects = Enumerable.Range(0, 21).Select(x => x % 2 == 0 ? (GameObject)new Plant(x, 1) : new Sand(x, 1))
                     .Concat(Enumerable.Range(0, 21).Select(x => new Wall(x, 2)));
             Level l = Play(21, 3, objects.ToArray());
-            Tick(3000);
+            Tick(8000);
             Assert.Contains(Enumerable.Range(0, 21), x => l[x, 0] is Plant);
             Assert.Contains(Enumerable.Range(0, 21), x => x % 2 == 1 && l[x, 1] is Plant);
             Assert.All(Enumerable.Range(0, 21), x => Assert.IsType<Wall>(l[x, 2]));

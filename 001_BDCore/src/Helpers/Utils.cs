@@ -40,9 +40,8 @@ namespace BDCore.Helpers
 		/// </summary>
 		public static bool Chance (int perc)
 		{
-			// Draws 0 to 100 inclusive, so a perc of 0 still succeeds on a draw of 0, about one
-			// time in 101.
-			return Random (0, 100) <= perc;
+			// Draws 1 to 100 inclusive, so a perc of 0 never succeeds and 100 always does.
+			return Random (1, 100) <= perc;
 		}
 	}
 }
