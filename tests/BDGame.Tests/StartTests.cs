@@ -40,8 +40,13 @@ namespace BDGame.Tests {
             Sheets();
             string before = Layout(World.Level.Load(map));
 
+            // A damaged map is passed over.
+            string damaged = Path.Combine("maps", "damaged.bdm");
+            File.WriteAllBytes(damaged, new byte[0]);
             var t = Start("migrate");
             Assert.True(t.Join(20000));
+            File.Delete(damaged);
+            Assert.False(File.Exists(damaged + ".migrate"));
             Assert.Contains("O=2,2,Player", File.ReadAllLines(map + ".migrate"));
 
             File.Delete(map);

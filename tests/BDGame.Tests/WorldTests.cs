@@ -2,7 +2,6 @@ using System.Collections;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using BDGame.Helpers;
@@ -201,11 +200,14 @@ namespace BDGame.Tests {
             Game.DoLoadLevel(Path.Combine(Temp, "missing.bdm"));
             Assert.Equal(path, Game.World.FileName);
 
-            // A file that holds no level is refused before any of its objects is made.
+            // A damaged file keeps the level; one that holds no level is refused before any of its objects is made.
             string other = Path.Combine(Temp, "other.bdm");
+            File.WriteAllBytes(other, new byte[0]);
+            Game.DoLoadLevel(other);
+            Assert.Equal(path, Game.World.FileName);
             using(var fs = File.Create(other))
                 new BinaryFormatter().Serialize(fs, new ArrayList {"x"});
-            Assert.Throws<SerializationException>(() => Level.Load(other));
+            Assert.Null(Level.Load(other));
         }
 
         [Fact]

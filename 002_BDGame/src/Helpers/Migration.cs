@@ -19,6 +19,8 @@ namespace BDGame.Helpers {
 
         public static void MigrateMap(String level) {
             Level lvl = Level.Load(level);
+            if(lvl == null)
+                return;
 
             using(var tw = new StreamWriter(new FileStream(level + ".migrate", FileMode.Create, FileAccess.Write))) {
                 tw.WriteLine("Stage=" + STAGE);

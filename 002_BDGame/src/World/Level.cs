@@ -274,7 +274,13 @@ namespace BDGame.World {
 
             using(var fs = new FileStream(file, FileMode.Open, FileAccess.Read)) {
                 var bf = new BinaryFormatter {Binder = new LevelBinder()};
-                var lvl = (Level)bf.Deserialize(fs);
+                Level lvl;
+                try {
+                    lvl = (Level)bf.Deserialize(fs);
+                } catch(SerializationException) {
+                    // A damaged file, or one naming a type that no level holds, loads nothing.
+                    return null;
+                }
 
                 lvl.FileName = file;
                 lvl.ReloadObjects();
