@@ -121,14 +121,14 @@ namespace BDGame {
         ///     Returns the horizontal amount of tiles in the viewport.
         /// </summary>
         internal static int ViewportTilesX {
-            get { return ViewportPixelsX / 32; }
+            get { return ViewportPixelsX / Tile.TILE_WIDTH; }
         }
 
         /// <summary>
         ///     Returns the vertical amount of tiles in the viewport.
         /// </summary>
         internal static int ViewportTilesY {
-            get { return ViewportPixelsY / 32; }
+            get { return ViewportPixelsY / Tile.TILE_HEIGHT; }
         }
 
         /// <summary>
@@ -371,23 +371,23 @@ namespace BDGame {
                     }
 
                     //modifying bounds
-                    viewportX = viewportX.Bound(0, Math.Max(0, World.Width * 32 - ViewportPixelsX));
-                    viewportY = viewportY.Bound(0, Math.Max(0, World.Height * 32 - ViewportPixelsY));
+                    viewportX = viewportX.Bound(0, Math.Max(0, World.Width * Tile.TILE_WIDTH - ViewportPixelsX));
+                    viewportY = viewportY.Bound(0, Math.Max(0, World.Height * Tile.TILE_HEIGHT - ViewportPixelsY));
 
                     //map offset for table
                     if(Mode != eGameMode.Editor) {
                         if(World.Width < ViewportTilesX)
-                            viewportX = (-ViewportPixelsX + World.Width * 32) / 2f;
+                            viewportX = (-ViewportPixelsX + World.Width * Tile.TILE_WIDTH) / 2f;
                         if(World.Height < ViewportTilesY)
-                            viewportY = (-ViewportPixelsY + World.Height * 32) / 2f;
+                            viewportY = (-ViewportPixelsY + World.Height * Tile.TILE_HEIGHT) / 2f;
                     }
 
                     int offsetX = (int)(bounds.X - viewportX);
                     int offsetY = (int)(bounds.Y - viewportY);
                     Point offset = new Point(offsetX, offsetY);
 
-                    int startX = (int)(viewportX / 32);
-                    int startY = (int)(viewportY / 32);
+                    int startX = (int)(viewportX / Tile.TILE_WIDTH);
+                    int startY = (int)(viewportY / Tile.TILE_HEIGHT);
                     int endX = startX + ViewportTilesX + 1;
                     int endY = startY + ViewportTilesY + 1;
 
@@ -405,12 +405,12 @@ namespace BDGame {
                         var pen = Pens.Gray;
 
                         for(int i = 1; i < Math.Min(ViewportTilesX, World.Width); i++) {
-                            float x = i * 32 + bounds.X;
-                            g.DrawLine(pen, x, bounds.Y, x, bounds.Y + Math.Min(ViewportPixelsY, World.Height * 32));
+                            float x = i * Tile.TILE_WIDTH + bounds.X;
+                            g.DrawLine(pen, x, bounds.Y, x, bounds.Y + Math.Min(ViewportPixelsY, World.Height * Tile.TILE_HEIGHT));
                         }
                         for(int j = 1; j < Math.Min(ViewportTilesY, World.Height); j++) {
-                            float y = j * 32 + bounds.Y;
-                            g.DrawLine(pen, bounds.X, y, bounds.X + Math.Min(ViewportPixelsX, World.Width * 32), y);
+                            float y = j * Tile.TILE_HEIGHT + bounds.Y;
+                            g.DrawLine(pen, bounds.X, y, bounds.X + Math.Min(ViewportPixelsX, World.Width * Tile.TILE_WIDTH), y);
                         }
                     }
 

@@ -17,8 +17,8 @@ namespace BDCore.Helpers
 			this.File = Path.GetFileNameWithoutExtension (file);
 			this.Source = new Texture (System.Drawing.Image.FromFile (file));
 			// Integer division drops partial tiles: a 100 pixel wide sheet gives 3 columns.
-			this.WidthTiles = Source.Width / 32;
-			this.HeightTiles = Source.Height / 32;
+			this.WidthTiles = Source.Width / Tile.TILE_WIDTH;
+			this.HeightTiles = Source.Height / Tile.TILE_HEIGHT;
 		}
 
 		public string File{ get; private set; }

@@ -361,15 +361,15 @@ namespace BDGame.Helpers
         {
             // The map view starts 66 pixels below the top of the game control; clicks outside the
             // viewport are ignored.
-            if (c.X < 0 || c.Y < 66 || 
+            if (c.X < 0 || c.Y < Game.VIEWPORT_OFFSET_Y || 
                 c.X > Game.ViewportPixelsX || 
-                c.Y > 66 + Game.ViewportPixelsY)
+                c.Y > Game.VIEWPORT_OFFSET_Y + Game.ViewportPixelsY)
                 return;
 
             // Tiles are 32 pixels; for example, pixel (100, 130) with viewport origin (5, 0) gives
             // tile (8, 2).
-            int x = c.X / 32 + Game.EditorLastViewport.X;
-            int y = (c.Y - 66) / 32 + Game.EditorLastViewport.Y;
+            int x = c.X / Tile.TILE_WIDTH + Game.EditorLastViewport.X;
+            int y = (c.Y - Game.VIEWPORT_OFFSET_Y) / Tile.TILE_HEIGHT + Game.EditorLastViewport.Y;
 
             if (x < 0 || y < 0 || x >= Game.World.Width || y >= Game.World.Height)
                 return;
@@ -513,12 +513,12 @@ namespace BDGame.Helpers
 
             Point p = Game.EditorCamera;
             // Each arrow press scrolls the camera by 10 tiles (320 pixels).
-            Game.EditorCamera = new Point(p.X + movex * 10 * 32, Game.EditorCamera.Y + movey * 10 * 32);
+            Game.EditorCamera = new Point(p.X + movex * 10 * Tile.TILE_WIDTH, Game.EditorCamera.Y + movey * 10 * Tile.TILE_HEIGHT);
             p = Game.EditorCamera;
             // The camera is clamped to the map plus one extra tile, minus the viewport size.
             Game.EditorCamera = new Point(
-                Utils.Bound(p.X, 0, (Game.World.Width + 1) * 32 - Game.ViewportPixelsX),
-                Utils.Bound(Game.EditorCamera.Y, 0, (Game.World.Height + 1) * 32 - Game.ViewportPixelsY));
+                Utils.Bound(p.X, 0, (Game.World.Width + 1) * Tile.TILE_WIDTH - Game.ViewportPixelsX),
+                Utils.Bound(Game.EditorCamera.Y, 0, (Game.World.Height + 1) * Tile.TILE_HEIGHT - Game.ViewportPixelsY));
         }
 
         private void bNew_Click(object sender, EventArgs e)

@@ -126,7 +126,7 @@ namespace BDGame.World {
             Tile b = Tileset.Get("background", 1, 1);
             for(int y = yStart; y < yEnd; y++)
                 for(int x = xStart; x < xEnd; x++) {
-                    b.Render(t, 0, new Point(offset.X + x * 32, offset.Y + y * 32));
+                    b.Render(t, 0, new Point(offset.X + x * Tile.TILE_WIDTH, offset.Y + y * Tile.TILE_HEIGHT));
                 }
         }
 
