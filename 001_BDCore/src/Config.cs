@@ -37,10 +37,9 @@ namespace BDCore
 		/// </summary>
 		private static String FileName {
 			get {
-				string rtn = "";
 				// Stored as the executable name with a .cfg extension in the roaming application
 				// data folder.
-				rtn = Environment.GetFolderPath (Environment.SpecialFolder.ApplicationData) + "\\";
+				string rtn = Environment.GetFolderPath (Environment.SpecialFolder.ApplicationData) + "\\";
 				return rtn + Path.GetFileNameWithoutExtension (Application.ExecutablePath) + ".cfg";
 			}
 		}

@@ -101,7 +101,7 @@ namespace BDCore
 		}
 
 		/// <summary>
-		/// Called whenever a create the application needs to tick.
+		/// Called whenever the application needs to tick.
 		/// </summary>
 		public static event TickDelegate OnApplicationTick;
 

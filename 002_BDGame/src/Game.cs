@@ -178,7 +178,7 @@ namespace BDGame {
         ///     Continuous loop of game thread.
         /// </summary>
         private static void GameThread() {
-            int maximumFPS = 1000 / Config.Instance.MaximumGameFPS;
+            int minFixedDelta = 1000 / Config.Instance.MaximumGameFPS;
             Log.Line("  Game Thread Start {" + Thread.CurrentThread.ManagedThreadId + "}");
 
             int timeElapsed = 0;
@@ -189,7 +189,7 @@ namespace BDGame {
                 TickGame(timeElapsed);
 
                 int used = (int)(Core.Time - now);
-                Core.Sleep(maximumFPS - used);
+                Core.Sleep(minFixedDelta - used);
 
                 timeElapsed = (int)(Core.Time - now);
                 FPS = ((9 * FPS) + (1000d / Math.Max(timeElapsed, 1))) / 10;
@@ -320,9 +320,9 @@ namespace BDGame {
                 return;
 
             lock(m_World) {
-                int tim = (int)(elapsed * Config.Instance.TimeScale);
-                World.Tick(tim);
-                GameTime += tim;
+                int scaledElapsed = (int)(elapsed * Config.Instance.TimeScale);
+                World.Tick(scaledElapsed);
+                GameTime += scaledElapsed;
             }
         }
 
@@ -432,15 +432,14 @@ namespace BDGame {
 
             String txt = Dialog ?? (Paused ? "~ Paused ~" : null);
             if(World != null && Mode == eGameMode.Play && !String.IsNullOrEmpty(txt)) {
-                String txtc = txt;
-                SizeF size = g.MeasureString(txtc, Fonts.Comic25);
+                SizeF size = g.MeasureString(txt, Fonts.Comic25);
                 float x = Graphic.Width / 2f - size.Width / 2;
                 float y = Graphic.Height / 2f - size.Height / 2;
 
                 using(var brush = new SolidBrush(Color.FromArgb(196, color)))
                     g.FillRectangle(brush, x - 2, y - 2, size.Width + 2, size.Height + 2);
                 g.DrawRectangle(Pens.Orange, x - 1, y - 1, size.Width + 1, size.Height + 1);
-                g.DrawString(txtc, Fonts.Comic25, Brushes.Orange, x, y);
+                g.DrawString(txt, Fonts.Comic25, Brushes.Orange, x, y);
             }
 
             if(World != null)
@@ -517,9 +516,9 @@ namespace BDGame {
 
         public static void DoLoadLevel(String lvl) {
             if(File.Exists(lvl)) {
-                Level a = Level.Load(lvl);
-                if(a != null)
-                    LoadLevel(a);
+                Level level = Level.Load(lvl);
+                if(level != null)
+                    LoadLevel(level);
             }
         }
 

@@ -296,17 +296,17 @@ namespace BDGame.Helpers
                     // path, e.g. "BDGame.World.Stones" gives "Stones".
                     string ns = t.Namespace.Remove(0, baseType.Namespace.Length);
 
-                    TreeNode tin = tn;
-                    foreach (string sb in ns.Split(new char[]{'.'}, StringSplitOptions.RemoveEmptyEntries))
+                    TreeNode folder = tn;
+                    foreach (string part in ns.Split(new char[]{'.'}, StringSplitOptions.RemoveEmptyEntries))
                     {
-                        if (!tin.Nodes.ContainsKey(sb))
-                            tin.Nodes.Add(sb, sb, 1, 1);
-                        tin = tin.Nodes[sb];
+                        if (!folder.Nodes.ContainsKey(part))
+                            folder.Nodes.Add(part, part, 1, 1);
+                        folder = folder.Nodes[part];
                     }
 
                     // The node key is the full type name, which bObjects_AfterSelect resolves back
                     // into a Type.
-                    tin.Nodes.Add(t.FullName, name, 0, 0);
+                    folder.Nodes.Add(t.FullName, name, 0, 0);
                 }            
 
             tn.Expand();

@@ -10,9 +10,9 @@ namespace BDGame.World.Items
     internal class BurningDynamite : GameObject, IExplodeable
     {
         /// <summary>
-        /// Evaluates to 1500 ms of accumulated elapsed time before the explosion.
+        /// 1500 ms of accumulated elapsed time before the explosion.
         /// </summary>
-        public const int TIMER = 1000 * 1500 / 1000;
+        public const int TIMER = 1500;
         int m_Akkumulator = 0;
 
         public BurningDynamite(int x, int y)
