@@ -508,6 +508,7 @@ namespace BDGame {
         public static void DoShowEditor() {
             if(Mode != eGameMode.Editor)
                 new Editor().Show();
+            Core.GameControl.Focus();
         }
 
         public static void DoLoadLevel() {

@@ -103,6 +103,7 @@ namespace BDGame.Tests {
         public void TheEditorListsTheObjectsAndDrawsARectangle() {
             var t = Start(Map("editor.bdm", 7, 5));
             Editor editor = OpenEditor();
+            Assert.True(Core.GameControl.Focused);
 
             TreeNode root = Find<TreeView>(editor, "bObjects").Nodes["root"];
             Assert.NotNull(root.Nodes["Stones"].Nodes[typeof(World.Stones.Diamond).FullName]);
@@ -110,8 +111,11 @@ namespace BDGame.Tests {
             OnUi(() => {
                 Find<TreeView>(editor, "bObjects").SelectedNode = root.Nodes["Solids"].Nodes[typeof(Sand).FullName];
                 Find<RadioButton>(editor, "bRect").Checked = true;
+                Find<TreeView>(editor, "bObjects").Focus();
             });
+            Assert.False(Core.GameControl.Focused);
             Mouse("OnMouseDown", 1, 1);
+            Assert.True(Core.GameControl.Focused);
             Mouse("OnMouseUp", 5, 3);
             Assert.IsType<Sand>(Game.World[1, 1]);
             Assert.IsType<Sand>(Game.World[5, 2]);

@@ -354,6 +354,7 @@ namespace BDGame.Helpers
         void GameMouseDown(object sender, MouseEventArgs e)
         {
             m_Drawing = true;
+            Core.GameControl.Focus();
             MouseControl(e.Location, eMouseState.Down, e.Button);            
         }
 
